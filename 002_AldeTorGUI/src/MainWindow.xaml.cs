@@ -860,8 +860,7 @@ namespace AldeTor_GUI
             MessageBox.Show("Please reboot your computer for these settings to take effect after tap [WRITE] for settings changed.", "Required!");
         }
         /// <summary>
-        /// The old password is checked against pwdBIOS, which holds the password used to unlock the
-        /// Advanced tab. The pwdOld box is never read.
+        /// The old password typed in pwdOld is verified first; its Pass/Fail shows in lbVerify.
         /// </summary>
         private void btnSetPWD_Click(object sender, RoutedEventArgs e)
         {
@@ -870,7 +869,7 @@ namespace AldeTor_GUI
                 bool blResult = false;
                 if (pwdNew.Password == pwdNew_confirm.Password)
                 {
-                    common.AldeTor_VerifyBIOSPassword(pwdBIOS.Password, ref blResult);
+                    common.AldeTor_VerifyBIOSPassword(pwdOld.Password, ref blResult);
                     lbVerify.Content = blResult ? "Pass" : "Fail";
 
                     if (blResult)

@@ -1,6 +1,6 @@
 using System;
 using System.IO;
-using NDesk.Options;
+using Mono.Options;
 
 namespace AldeTor_RW
 {

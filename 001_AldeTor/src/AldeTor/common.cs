@@ -88,7 +88,7 @@ namespace AldeTor
         const int Address_AUDIOCONTROLLER_LUNA                  = 0x41; // 65
         const int Address_PowerOnAC_LUNA3                  = 0x49; // 73
         const int Address_SATA_LUNA3                  = 0x40; // 64
-        const int Address_ISH_LUNA3                  = 0x40; // 64
+        const int Address_ISH_LUNA3                  = 0x42; // 66
         const int Address_Digitizer_LUNA3                  = 0x46; // 70
 
         const int ATAHDD0 = 0x58;  // 88
@@ -145,12 +145,13 @@ namespace AldeTor
             if (!VSCheck.RedistributableChecker.RedistributablePackage.IsInstalled(VSCheck.RedistributableChecker.RedistributablePackageVersion.VC2015to2019x86))
             {
                 // These codes are returned when the C++ runtime for the given architecture is
-                // missing. In that case IOControl is not initialized.
-                return 0x80009002;
+                // missing (0x80050002 x86, 0x80050001 x64, as common2 and Command return them).
+                // In that case IOControl is not initialized.
+                return 0x80050002;
             }
             else if (!VSCheck.RedistributableChecker.RedistributablePackage.IsInstalled(VSCheck.RedistributableChecker.RedistributablePackageVersion.VC2015to2019x64))
             {
-                return 0x80009001;
+                return 0x80050001;
             }
             // Only when Initialize returns 0 are the EC version read and the INI handled.
             // Otherwise the error is returned after the CMOS window is cleared.
@@ -293,12 +294,13 @@ namespace AldeTor
                 if (uiMaj == 54)
                 {
                     // Luna3 (major 54) keeps its switches at different CMOS slots, so several
-                    // Setting fields are reused for other items here. QUICKBOOT reflects the SATA
-                    // slot, SENSORHUB the digitizer slot and LEGACYBOOT the power-on-AC slot.
+                    // Setting fields are reused for other items here. CSMSUPPORT reflects the SATA
+                    // slot, QUICKBOOT the ISH slot, SENSORHUB the digitizer slot and LEGACYBOOT the
+                    // power-on-AC slot.
                     // Fields with no Luna3 slot keep whatever value the caller passed in.
                     setting.CSMSUPPORT      = ((byClassSetting[Address_CSMSUPPORT - OFFSET].ToString() == "1") ? true : false);
                     setting.AUDIOCONTROLLER = ((byClassSetting[Address_AUDIOCONTROLLER_LUNA - OFFSET].ToString() == "1") ? true : false);
-                    setting.QUICKBOOT       = ((byClassSetting[Address_SATA_LUNA3 - OFFSET].ToString() == "1") ? true : false);
+                    setting.QUICKBOOT       = ((byClassSetting[Address_ISH_LUNA3 - OFFSET].ToString() == "1") ? true : false);
                     setting.FRONTCAMERA     = ((byClassSetting[Address_FRONTCAMERA_LUNA3 - OFFSET].ToString() == "1") ? true : false);
                     setting.REARCAMERA      = ((byClassSetting[Address_REARCAMERA_LUNA3 - OFFSET].ToString() == "1") ? true : false);
                     setting.TOUCH           = ((byClassSetting[Address_TOUCH_LUNA3 - OFFSET].ToString() == "1") ? true : false);
@@ -409,7 +411,7 @@ namespace AldeTor
                     // read.
                     byClassSetting[Address_CSMSUPPORT - OFFSET]         = (setting.CSMSUPPORT)      ? (byte)1 : (byte)0;
                     byClassSetting[Address_AUDIOCONTROLLER_LUNA - OFFSET] = (setting.AUDIOCONTROLLER) ? (byte)1 : (byte)0;
-                    byClassSetting[Address_SATA_LUNA3 - OFFSET]         = (setting.QUICKBOOT)       ? (byte)1 : (byte)0;
+                    byClassSetting[Address_ISH_LUNA3 - OFFSET]          = (setting.QUICKBOOT)       ? (byte)1 : (byte)0;
                     byClassSetting[Address_FRONTCAMERA_LUNA3 - OFFSET]  = (setting.FRONTCAMERA)     ? (byte)1 : (byte)0;
                     byClassSetting[Address_REARCAMERA_LUNA3 - OFFSET]   = (setting.REARCAMERA)      ? (byte)1 : (byte)0;
                     byClassSetting[Address_TOUCH_LUNA3 - OFFSET]        = (setting.TOUCH)           ? (byte)1 : (byte)0;
@@ -635,10 +637,9 @@ namespace AldeTor
                 }
             }
             string strByOnSKU = Encoding.ASCII.GetString(list.ToArray());
-            // The registry SKU takes priority. If the value is missing, it falls back to "None",
-            // which is not empty, so the CMOS string is used only when the registry holds an empty
-            // string.
-            string strRegSKU = (string)Registry.GetValue(@"HKEY_LOCAL_MACHINE\HARDWARE\DESCRIPTION\System\BIOS", "SystemSKU", "None");
+            // The registry SKU takes priority. If the value is missing or empty, the CMOS string is
+            // used, and "None" only when both are empty.
+            string strRegSKU = (string)Registry.GetValue(@"HKEY_LOCAL_MACHINE\HARDWARE\DESCRIPTION\System\BIOS", "SystemSKU", "");
             if (strRegSKU.Length > 0)
             {
                 strSKUNumber = strRegSKU;

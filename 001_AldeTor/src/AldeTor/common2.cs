@@ -484,33 +484,14 @@ namespace AldeTor
 
 
         /// <summary>
-        /// Writes the ASCII text into the cleared window, then sends the given item's command.
+        /// Writes the text into the window as UTF-16 through SetString, which sends the given item's
+        /// command, and reports the firmware's answer as SUCCESS or FAIL text.
         /// </summary>
         public static string  VerifyPassword(SMI_Items sMI_Items,string strInput)
         {
             if (bInit != true) return "FAIL, SDK NEED TO INIT";
 
-            ClearCmos();
-            byte[] value = Encoding.ASCII.GetBytes(strInput);
-            for (UInt32 index = 0; index < value.Length; index++)
-            {
-                WriteCMOS(current_AldeTorXmlDetail.Read_Buffer_Start + index, value[index]);
-            }
-
-            byte[] szValue = new byte[current_AldeTorXmlDetail.Read_Buffer_Length];
-            for (UInt32 index = 0; index < (current_AldeTorXmlDetail.Read_Buffer_Length); index++)
-            {
-                byte result = 0x00;
-                ReadCMOS(current_AldeTorXmlDetail.Read_Buffer_Start + index, ref result);
-                // 0xFF bytes are left as zero so Trim can strip unused window space.
-                if (result != 0xFF) szValue[index] = result;
-            }
-
-            string strOutput = Encoding.ASCII.GetString(szValue).Trim(new char[] { '\0' });
-
-            RequireItemValue(sMI_Items.ItemName);
-
-            return @"Set Password Success.";
+            return sMI_Items.SetString(strInput).ErrorUINTCastToString();
         }
 
         public static bool StringCastToBool(this string strInput)

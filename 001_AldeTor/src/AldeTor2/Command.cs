@@ -736,13 +736,13 @@ namespace AldeTor2
 
             byte[] Uuid_buf = ReadCMOSasByteArray();
 
-            // The "Empty " prefix is not removed once bytes are appended, so a filled UUID still
-            // starts with "Empty ". With no bytes at all, the trailing-character trim below turns
-            // the prefix into "Empty".
+            // A filled UUID is its bytes in decimal, joined by dots. With no bytes at all, the
+            // trailing-character trim below turns the prefix into "Empty".
             string strUUID = "Empty ";
 
             if (Uuid_buf.Length != 0)
             {
+                strUUID = "";
                 foreach (byte by in Uuid_buf)
                 {
                     strUUID = strUUID + by.ToString() + ".";
@@ -1293,6 +1293,16 @@ namespace AldeTor2
         private const uint ALDETOR_VX2015TO2019_X64_FAIL = 0x80050001;
         private const uint ALDETOR_VX2015TO2019_X32_FAIL = 0x80050002;
         private const uint ALDETOR_SUCCESS = 0;
+
+        /// <summary>
+        /// Init's failure codes by name; AUTO_DETECT_PLATFORM_FAIL is the unknown-platform code.
+        /// </summary>
+        public enum DeviceDriverError : uint
+        {
+            CAN_NOT_FIND_X64_VCRUNTIME_140DLL = ALDETOR_VX2015TO2019_X64_FAIL,
+            CAN_NOT_FIND_X86_VCRUNTIME_140DLL = ALDETOR_VX2015TO2019_X32_FAIL,
+            AUTO_DETECT_PLATFORM_FAIL = ALDETOR_XML_FAIL
+        }
         #endregion
     }
 }
