@@ -15,9 +15,7 @@ namespace AldeTor_Example
         {
             if (args.Length == 0)
             {
-                PrintCommand();
-                PrintCommon2();
-                return 0;
+                return PrintCommand() && PrintCommon2() ? 0 : -1;
             }
             bool setup = args.Length == 4 && args[1] == "setup" && (args[3] == "on" || args[3] == "off");
             bool password = args.Length == 4 && args[1] == "password";
@@ -33,9 +31,11 @@ namespace AldeTor_Example
             return ok ? 0 : -1;
         }
 
-        static void PrintCommand()
+        static bool PrintCommand()
         {
-            Console.WriteLine("AldeTor2.Command Init: 0x" + Command.Init().ToString("X8"));
+            uint init = Command.Init();
+            Console.WriteLine("AldeTor2.Command Init: 0x" + init.ToString("X8"));
+            if (init != 0) return false;
             Console.WriteLine("BIOS Version: " + Info.BIOS_Version);
             Console.WriteLine("EC Version: " + Info.EC_Version);
             Console.WriteLine("ME Version: " + Info.ME_Version);
@@ -49,18 +49,23 @@ namespace AldeTor_Example
                 Console.WriteLine("  " + item.ItemName + " = " + item.Status);
             }
             Command.UnInit();
+            return true;
         }
 
-        static void PrintCommon2()
+        static bool PrintCommon2()
         {
-            Console.WriteLine("AldeTor.common2 Init: " + common2.AldeTor_Init().ErrorUINTCastToString());
+            uint init = common2.AldeTor_Init();
+            Console.WriteLine("AldeTor.common2 Init: " + init.ErrorUINTCastToString());
+            if (init != 0) return false;
             // RequireItemValue sends an item's command before it looks at RWtype, so the write-style
-            // password items are left out: sent with an empty window they would change the password.
-            foreach (common2.SMI_Items item in common2.GetAvailableBIOSItems().FindAll(x => !x.RWtype))
+            // items are left out: they would change the password or the setup switches from whatever
+            // is in the window, and what they leave there is not a reading.
+            foreach (common2.SMI_Items item in common2.GetAvailableBIOSItems().FindAll(x => !x.RWtype && x.ItemName != "Set BIOS setup variables"))
             {
                 Console.WriteLine(item.ItemName + ": " + common2.RequireItemValue(item.ItemName));
             }
             common2.AldeTor_Uninit();
+            return true;
         }
 
         static bool CommandSetup(string name, bool on)

@@ -37,6 +37,20 @@ namespace AldeTor.Tests
             Assert.Equal("IUC0103A", common2.RequireItemValue("Firmware"));
         }
 
+        [Fact]
+        public void Init_PX501CXmlIsReadBackAndServesItsItems()
+        {
+            var tablet = new Tablet("PX501C").Attach();
+            tablet["ec"] = "2D 02 01 07";
+            Assert.Equal(0u, common2.AldeTor_Init());
+
+            Assert.Equal(0u, common2.AldeTor_Init());
+
+            Assert.True(File.Exists(Path.Combine(tablet.Dir, "PX501C.xml")));
+            Assert.Equal("IZB0103A", common2.RequireItemValue("BIOS Version"));
+            Assert.Equal("45.2.1.7", common2.RequireItemValue("EC Firmware Version"));
+        }
+
         [Theory]
         [InlineData("PM521", "x64", 0x80050001u)]
         [InlineData("PM521", "x86", 0x80050002u)]

@@ -658,8 +658,7 @@ namespace AldeTor
             return aldeTorXmlDetail;
         }
         /// <summary>
-        /// PX501C has a 42-byte window at 0x18, no setup switches and no password items, and its
-        /// "List&lt;uint&gt;" items have no Pairs, so they decode to null.
+        /// PX501C has a 42-byte window at 0x18, no setup switches and no password items.
         /// </summary>
         static AldeTorXmlDetail SetupPX501CDetail()
         {
@@ -671,13 +670,13 @@ namespace AldeTor
                 Read_Buffer_Start = 0x18,
                 Read_Buffer_Length = 42,
                 _SMI_Items = new List<SMI_Items>(){
-                    new SMI_Items(){ItemName = @"BIOS Version",Command=0xE0  ,DataType="string"}
-                                ,new SMI_Items(){ItemName = @"EC Firmware Version",Command=0xE1 ,DataType="List<uint>"}
-                                ,new SMI_Items(){ItemName = @"ME Firmware Version",Command=0xE2 ,DataType="List<uint>"}
-                                ,new SMI_Items(){ItemName = @"DMI Product Name",Command=0xE3,DataType="string"}
-                                ,new SMI_Items(){ItemName = @"DMI Serial Number",Command=0xE4 ,DataType="string"}
-                                ,new SMI_Items(){ItemName = @"DMI UUID",Command=0xE5  ,DataType="List<uint>"}
-                                ,new SMI_Items(){ItemName = @"DMI SKU Number",Command=0xE6  ,DataType="string"}
+                    new SMI_Items(){Pairs = new List<int>(){ 0 } ,ItemName = @"BIOS Version",Command=0xE0  ,DataType="string"}
+                                ,new SMI_Items(){Pairs = new List<int>(){1 , 1, 1, 1 } ,ItemName = @"EC Firmware Version",Command=0xE1 ,DataType="List<uint>",Length=0x04}
+                                ,new SMI_Items(){Pairs = new List<int>(){ 1, 1, 1, -2} ,ItemName = @"ME Firmware Version",Command=0xE2 ,DataType="List<uint>",Length=0x05}
+                                ,new SMI_Items(){Pairs = new List<int>(){ 0 } ,ItemName = @"DMI Product Name",Command=0xE3,DataType="string"}
+                                ,new SMI_Items(){Pairs = new List<int>(){ 0 } ,ItemName = @"DMI Serial Number",Command=0xE4 ,DataType="string"}
+                                ,new SMI_Items(){Pairs = new List<int>(){ 1,1,1,1,1,1,1,1,1,1,1,1,1,1,1,1} ,ItemName = @"DMI UUID",Command=0xE5  ,DataType="List<uint>",Length=16}
+                                ,new SMI_Items(){Pairs = new List<int>(){ 0 } ,ItemName = @"DMI SKU Number",Command=0xE6  ,DataType="string"}
                         },
                 _BIOS_Setups = new List<BIOS_Setup>(){
                                                     }
