@@ -261,10 +261,8 @@ namespace AldeTor_GUI
                 Environment.Exit(1);
             }
 
-            // The version is read from a file named AldeTor_GUI.exe in the current directory and not
-            // from the running assembly. If the program is started from another working directory,
-            // this lookup fails.
-            String strGUIVersion = System.Diagnostics.FileVersionInfo.GetVersionInfo(Path.Combine(Environment.CurrentDirectory, "AldeTor_GUI.exe")).FileVersion;
+            // The version is read from the running assembly's own file, wherever it is started from.
+            String strGUIVersion = System.Diagnostics.FileVersionInfo.GetVersionInfo(System.Reflection.Assembly.GetExecutingAssembly().Location).FileVersion;
             this.Title = Title + " V" + strGUIVersion;
             byte byECMaj = 0, byECMin = 0;
             byte byECsubMaj = 0, byECsubMin = 0;
@@ -804,21 +802,20 @@ namespace AldeTor_GUI
 
         /// <summary>
         /// Reads firmware settings into AldeTor.ini and then redraws from that file, so the ini acts
-        /// as the go-between for every read.
+        /// as the go-between for every read. A failed read leaves the ini as it was.
         /// </summary>
         private void ReadButton_Click(object sender, RoutedEventArgs e)
         {
             common.Setting SettingIn = new common.Setting();
-            common.AldeTor_GetBIOSSetting(ref SettingIn);
-            common.MappingSettingToIni(SettingIn);
+            if (common.AldeTor_GetBIOSSetting(ref SettingIn) == 0)
+                common.MappingSettingToIni(SettingIn);
 
             GUI_update();
         }
 
         /// <summary>
         /// Writes the checkbox states to AldeTor.ini and then maps the ini into a firmware setting
-        /// that is applied. The user sees only a reboot prompt, because the return value of the set
-        /// call is not checked.
+        /// that is applied. A failed set is reported; otherwise the user is asked to reboot.
         /// </summary>
         private void WriteButton_Click(object sender, RoutedEventArgs e)
         {
@@ -855,7 +852,11 @@ namespace AldeTor_GUI
 
             common.Setting SettingIn = new common.Setting();
             common.MappingIniToSetting(ref SettingIn);
-            common.AldeTor_SetBIOSSetting(SettingIn);
+            if (common.AldeTor_SetBIOSSetting(SettingIn) != 0)
+            {
+                MessageBox.Show("Fail, cannot write settings");
+                return;
+            }
 
             MessageBox.Show("Please reboot your computer for these settings to take effect after tap [WRITE] for settings changed.", "Required!");
         }

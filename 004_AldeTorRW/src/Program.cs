@@ -66,7 +66,8 @@ namespace AldeTor_RW
             uint ret = 0;
 
             // With no -i value the library is initialised without an ini path. Otherwise the given
-            // file is used by the later ini mapping in "read" and "write".
+            // file is used by the later ini mapping in "read" and "write". A failed init ends the
+            // tool with its code.
             if (strIniFilePath == string.Empty || strIniFilePath == "")
             {
                 ret = AldeTor.common.AldeTor_Init();
@@ -74,6 +75,10 @@ namespace AldeTor_RW
             else
             {
                 ret = AldeTor.common.AldeTor_Init(strIniFilePath);
+            }
+            if (ret != 0)
+            {
+                return (int)ret;
             }
 
             AldeTor.common.Setting setting_orig = new AldeTor.common.Setting();
@@ -85,8 +90,8 @@ namespace AldeTor_RW
             // initialised by AldeTor_Init at this point.
             ret = AldeTor.common.AldeTor_GetBIOSVersion(ref biosVersion);
 
-            // The option is matched case-insensitively. An unrecognised option matches no case and
-            // falls through to Uninit with exit code 0.
+            // The option is matched case-insensitively. An unrecognised option is refused with
+            // exit code -1. Otherwise the exit code is the status of the option's last library call.
             switch (strOption.ToLower())
             {
                 case "read":
@@ -95,14 +100,17 @@ namespace AldeTor_RW
                         // "read" exports the current firmware settings into the ini file, and
                         // "write" applies the ini contents back to the firmware.
                         ret = AldeTor.common.AldeTor_GetBIOSSetting(ref setting_orig);
-                        AldeTor.common.MappingSettingToIni(setting_orig);
+                        if (ret == 0)
+                        {
+                            AldeTor.common.MappingSettingToIni(setting_orig);
+                        }
                     }
                     break;
                 case "write":
                     if (blStatus)
                     {
                         AldeTor.common.MappingIniToSetting(ref setting_new);
-                        AldeTor.common.AldeTor_SetBIOSSetting(setting_new);
+                        ret = AldeTor.common.AldeTor_SetBIOSSetting(setting_new);
                     }
                     break;
 
@@ -114,52 +122,56 @@ namespace AldeTor_RW
 
                     // The current settings are read first and only BLUETOOTH is changed, so
                     // writing the whole Setting back keeps every other firmware value as it was.
+                    // Nothing is written when they could not be read.
                     ret = AldeTor.common.AldeTor_GetBIOSSetting(ref setting_orig);
                     setting_orig.BLUETOOTH = bl_bluetooth_status;
-                    AldeTor.common.AldeTor_SetBIOSSetting(setting_orig);
+                    if (ret == 0)
+                    {
+                        ret = AldeTor.common.AldeTor_SetBIOSSetting(setting_orig);
+                    }
                     break;
 
                 case "me":
                     string ME_Version = null;
                     ret = AldeTor.common.AldeTor_GetMEVersion(ref ME_Version);
-                    System.Diagnostics.Debug.WriteLine("ME Version: " + ME_Version);
+                    System.Diagnostics.Trace.WriteLine("ME Version: " + ME_Version);
                     break;
                 case "productname":
                     string DMI_ProductName = null;
                     ret = AldeTor.common.AldeTor_GetDMIProductName(ref DMI_ProductName);
-                    System.Diagnostics.Debug.WriteLine("DMI Product Name: " + DMI_ProductName);
+                    System.Diagnostics.Trace.WriteLine("DMI Product Name: " + DMI_ProductName);
                     break;
                 case "serialnumber":
                     string DMI_SerialNumber = null;
                     ret = AldeTor.common.AldeTor_GetDMISerialNumber(ref DMI_SerialNumber);
-                    System.Diagnostics.Debug.WriteLine("DMI Serial Number: " + DMI_SerialNumber);
+                    System.Diagnostics.Trace.WriteLine("DMI Serial Number: " + DMI_SerialNumber);
                     break;
                 case "uuid":
                     string DMI_UUID = null;
                     ret = AldeTor.common.AldeTor_GetDMIUUID(ref DMI_UUID);
-                    System.Diagnostics.Debug.WriteLine("DMI UUID: " + DMI_UUID);
+                    System.Diagnostics.Trace.WriteLine("DMI UUID: " + DMI_UUID);
                     break;
                 case "skunumber":
                     string DMI_SKUNumber = null;
                     ret = AldeTor.common.AldeTor_GetDMISKUNumber(ref DMI_SKUNumber);
-                    System.Diagnostics.Debug.WriteLine("DMI SKU Number: " + DMI_SKUNumber);
+                    System.Diagnostics.Trace.WriteLine("DMI SKU Number: " + DMI_SKUNumber);
                     break;
 
                 case "pwread":
                     bool blPasswordEnable = false;
                     ret = AldeTor.common.AldeTor_GetBIOSPasswordEnable(ref blPasswordEnable);
-                    System.Diagnostics.Debug.WriteLine("blPasswordEnable: " + blPasswordEnable.ToString());
+                    System.Diagnostics.Trace.WriteLine("blPasswordEnable: " + blPasswordEnable.ToString());
                     break;
 
                 case "pwverify":
                     bool blPasswordEnable_verify = false;
                     ret = AldeTor.common.AldeTor_GetBIOSPasswordEnable(ref blPasswordEnable_verify);
-                    System.Diagnostics.Debug.WriteLine("blPasswordEnable: " + blPasswordEnable_verify.ToString());
+                    System.Diagnostics.Trace.WriteLine("blPasswordEnable: " + blPasswordEnable_verify.ToString());
 
                     string testPwd = "abc123";
                     bool blPass = false;
                     ret = AldeTor.common.AldeTor_VerifyBIOSPassword(testPwd, ref blPass);
-                    System.Diagnostics.Debug.WriteLine("blPass: " + blPass.ToString());
+                    System.Diagnostics.Trace.WriteLine("blPass: " + blPass.ToString());
                     break;
 
                 // The exit code tells the caller which step stopped the change: -1 means no
@@ -171,6 +183,7 @@ namespace AldeTor_RW
                     System.Diagnostics.Debug.WriteLine("blPasswordEnable: " + blPasswordEnable_set.ToString());
                     if(! blPasswordEnable_set)
                     {
+                        AldeTor.common.AldeTor_Uninit();
                         return nRet = -1;
                     }
 
@@ -181,6 +194,7 @@ namespace AldeTor_RW
                     System.Diagnostics.Debug.WriteLine("blPass: " + blPass_org.ToString());
                     if (!blPass_org)
                     {
+                        AldeTor.common.AldeTor_Uninit();
                         return nRet = -2;
                     }
 
@@ -189,14 +203,20 @@ namespace AldeTor_RW
                     System.Diagnostics.Debug.WriteLine("blWrote: " + blPass_new.ToString());
                     if (!blPass_new)
                     {
+                        AldeTor.common.AldeTor_Uninit();
                         return nRet = -3;
                     }
 
                     break;
+
+                default:
+                    Console.WriteLine("value of parameters are wrong");
+                    ret = 0xFFFFFFFF;
+                    break;
             }
             AldeTor.common.AldeTor_Uninit();
 
-            return nRet = 0;
+            return nRet = (int)ret;
         }
 
         static void ShowHelp(OptionSet p)

@@ -22,8 +22,35 @@ namespace AldeTor.Tests
             Assert.Equal("3.1.50.4660", Info.ME_Version);
             Assert.Equal("TAB-PM521", Info.Product_Name);
             Assert.Equal("SNPM521", Info.Serial_Number);
-            Assert.Equal("18.52.0.86.120.154.188.222.240.1.2.3.4.5.6", Info.UUID);
+            Assert.Equal("18.52.0.86.255.120.154.188.222.240.1.2.3.4.5.6", Info.UUID);
             Assert.Equal("CMOS-SKU", Info.SKU_Number);
+        }
+
+        [Fact]
+        public void Init_VersionBytesOf0xFFNeitherThrowNorGoMissing()
+        {
+            var tablet = new Tablet().Attach();
+            tablet["ec"] = "FF FF FF FF";
+            tablet["me"] = "03 01 32 FF 12";
+
+            Assert.Equal(0u, Init(tablet));
+
+            Assert.Null(Info.EC_Version);
+            Assert.Equal("3.1.50.4863", Info.ME_Version);
+        }
+
+        [Fact]
+        public void FailedSmiCalls_AreNotReportedAsSuccess()
+        {
+            var tablet = new Tablet().Attach();
+            tablet["trigger"] = "86";
+
+            Assert.Equal(0u, Init(tablet));
+
+            Assert.Contains("ItemName=\"BlueTooth\" Address=\"71\"", File.ReadAllText(Path.Combine(tablet.Dir, "AldeTor.xml")));
+            Assert.Null(Command.ReadBIOS_Setups());
+            Assert.False(Command.VerifyPassword("wrong"));
+            Assert.False(Command.ChangePassword("new1"));
         }
 
         [Theory]
@@ -63,6 +90,7 @@ namespace AldeTor.Tests
             Assert.True(Command.CheckPasswordSet());
             Assert.False(Command.VerifyPassword("wrong"));
             Assert.True(Command.VerifyPassword("abc123"));
+            Assert.Equal(0xFF, Tablet.Cmos(0x40));
             Assert.True(Command.ChangePassword("new1"));
             Assert.Equal("new1", tablet["password"]);
 

@@ -51,6 +51,15 @@ namespace AldeTor.Tests
             Assert.Equal("45.2.1.7", common2.RequireItemValue("EC Firmware Version"));
         }
 
+        [Fact]
+        public void Init_FailsOnAModelXmlThatCannotBeRead()
+        {
+            var tablet = new Tablet().Attach();
+            File.WriteAllText(Path.Combine(tablet.Dir, "PM521.xml"), "<AldeTorXmlDetail>");
+
+            Assert.Equal(0x80050003u, common2.AldeTor_Init());
+        }
+
         [Theory]
         [InlineData("PM521", "x64", 0x80050001u)]
         [InlineData("PM521", "x86", 0x80050002u)]
@@ -99,6 +108,7 @@ namespace AldeTor.Tests
 
             Assert.Equal("FAIL, RETURNCODE = 0x00000001", common2.VerifyPassword(verify, "wrong"));
             Assert.Equal("SUCCESS, RETURNCODE = 0X00000000", common2.VerifyPassword(verify, "abc123"));
+            Assert.Equal(0xFF, Tablet.Cmos(0x40));
 
             Assert.Equal(0u, "Password Set".SetItemValue().SetString("new1"));
             Assert.Equal("new1", tablet["password"]);

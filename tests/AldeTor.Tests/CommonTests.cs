@@ -38,8 +38,24 @@ namespace AldeTor.Tests
             Assert.Equal("3.1.50.4660", me);
             Assert.Equal("TAB-PM521", name);
             Assert.Equal("SNPM521", serial);
-            Assert.Equal("123456789ABCDEF0010203040506", uuid);
+            Assert.Equal("12340056FF789ABCDEF0010203040506", uuid);
             Assert.Equal("REG-SKU", sku);
+        }
+
+        [Fact]
+        public void Password_LeavesNoTextInCmosAndOneTooLongForTheWindowIsRefused()
+        {
+            var tablet = new Tablet().Attach();
+            Assert.Equal(0u, Init(tablet));
+            bool result = false;
+
+            common.AldeTor_VerifyBIOSPassword("abc123", ref result);
+            Assert.True(result);
+            Assert.Equal(0xFF, Tablet.Cmos(0x40));
+
+            common.AldeTor_SetBIOSPassword(new string('x', 15), ref result);
+            Assert.False(result);
+            Assert.Equal("abc123", tablet["password"]);
         }
 
         [Theory]

@@ -48,6 +48,21 @@ namespace AldeTor.Tests
         }
 
         [Fact]
+        public void FailedInitReadOrWrite_EndsWithANonZeroCode()
+        {
+            var tablet = new Tablet();
+            Assert.Equal(255, tablet.RunRW("-o", "me", "-i", "missing/AldeTor.ini").code);
+
+            Assert.Equal(0, tablet.RunRW("-o", "read", "-s", "true", "-i", "AldeTor.ini").code);
+            string ini = Path.Combine(tablet.Dir, "AldeTor.ini");
+            string wrongTrigger = File.ReadAllText(ini).Replace("TRIGGER=85", "TRIGGER=86");
+            File.WriteAllText(ini, wrongTrigger);
+            Assert.NotEqual(0, tablet.RunRW("-o", "read", "-s", "true", "-i", "AldeTor.ini").code);
+            Assert.Equal(wrongTrigger, File.ReadAllText(ini));
+            Assert.NotEqual(0, tablet.RunRW("-o", "write", "-s", "true", "-i", "AldeTor.ini").code);
+        }
+
+        [Fact]
         public void Me_PrintsTheVersionWithTheBuildFromTwoBytes()
         {
             var (code, output) = new Tablet().RunRW("-o", "me", "-i", "AldeTor.ini");

@@ -98,6 +98,14 @@ namespace AldeTor.Tests
             return this;
         }
 
+        /// <summary>A byte of CMOS bank 2 as the device holds it now.</summary>
+        public static byte Cmos(uint index)
+        {
+            byte value = 0;
+            PELSAZO.IOControl.suio_ReadCMOSBank2(index, ref value);
+            return value;
+        }
+
         /// <summary>Starts AldeTor_RW under Mono on the tablet; returns its exit code and output.</summary>
         public (int code, string output) RunRW(params string[] args)
         {

@@ -164,11 +164,11 @@ namespace AldeTor
                 // later call. Unknown models get 0xEE for both.
                 switch (uiMaj)
                 {
-                    case 32: // PM311
+                    case 32: // PM521
                         uiTrigger = 0x85;
                         uiCMOSOffset = 0x40;
                         break;
-                    case 39: // PM521
+                    case 39: // PM311B
                         uiTrigger = 0x86;
                         uiCMOSOffset = 0x40;
                         break;
@@ -387,9 +387,8 @@ namespace AldeTor
                 setting.AUDIOCONTROLLER = ((byClassSetting[8].ToString() == "1") ? true : false);
             }
             cmosClear();
-            // This method always returns 0, even if the SMI request or the CMOS reads reported an
-            // error.
-            return 0;
+            // The status of the 0xEA request is returned.
+            return uiError;
         }
         public static UInt32 AldeTor_SetBIOSSetting(Setting setting)
         {
@@ -498,9 +497,8 @@ namespace AldeTor
             uiError = PELSAZO.IOControl.suio_readSMI(uiMaj, 0xEB, uiTrigger, ref uiSMIret);
 
             cmosClear();
-            // This method always returns 0. The status of the 0xEB request is kept in uiError but
-            // is not returned.
-            return 0;
+            // The status of the 0xEB request is returned.
+            return uiError;
         }
         #endregion
         #region <<  ME - Version  >>
@@ -606,14 +604,11 @@ namespace AldeTor
             for (UInt32 idx = 0; idx < UUIDBYTES; ++idx)
             {
                 PELSAZO.IOControl.suio_ReadCMOSBank2(uiCMOSOffset + idx, ref byMemory[idx]);
-                if (byMemory[idx] != 0x00 && byMemory[idx] != 0xff)
-                {
-                    list.Add(byMemory[idx]);
-                }
+                list.Add(byMemory[idx]);
             }
-            // Each remaining byte becomes two uppercase hex digits and is appended to the value
-            // the caller passed in. Dropped 0x00 and 0xFF bytes leave gaps, so the result can be
-            // shorter than 32 characters.
+            // Each of the 16 bytes, 0x00 and 0xFF included, becomes two uppercase hex digits, so
+            // the result replaces the value the caller passed in with 32 characters.
+            strUUID = "";
             for (int i = 0; i < list.Count; i++)
             {
                 strUUID = strUUID + list[i].ToString("X2");
@@ -683,9 +678,14 @@ namespace AldeTor
 
             // Encoding.Unicode produces UTF-16 little-endian, two bytes per character. For
             // example, "ab" becomes 61 00 62 00, taking offsets +0 to +3. The terminator then goes
-            // at +4 and +5. The MAXBYTES array assigned above is replaced here, so its size puts
-            // no limit on the password length.
+            // at +4 and +5. A password whose bytes and terminator do not fit in the MAXBYTES
+            // window is refused before anything is written.
             byValue = Encoding.Unicode.GetBytes(strPassword);
+            if (byValue.Length + 2 > MAXBYTES)
+            {
+                blResult = false;
+                return 0xFFFFFFFF;
+            }
             /*  [Important] Clean CMOS data.  */
             cmosClear();
             /*  [Important] Write password as the string of UTF-16 to CMOS data.  */
@@ -700,8 +700,9 @@ namespace AldeTor
             uiError = PELSAZO.IOControl.suio_WriteCMOSBank2((uint)(uiCMOSOffset + byValue.Length + 1), 0);
 
             // Request 0xED compares the staged password. A returned status of 0 means the password
-            // matched. Note that the CMOS area is not cleared again after this check.
+            // matched. The staged password is cleared from CMOS right after the check.
             uiError = PELSAZO.IOControl.suio_readSMI(uiMaj, 0xED, uiTrigger, ref uiSMIret);
+            cmosClear();
             if (uiSMIret == 0x0)
             {
                 blResult = true;
@@ -717,9 +718,14 @@ namespace AldeTor
             UInt32 uiSMIret = 0xFF;
             Byte[] byValue = new byte[MAXBYTES];
 
-            // The same staging as in verify: clear, write the UTF-16 bytes, then add two zero
-            // bytes. Only the request code (0xEE) differs.
+            // The same staging as in verify: refuse what does not fit, clear, write the UTF-16
+            // bytes, then add two zero bytes. Only the request code (0xEE) differs.
             byValue = Encoding.Unicode.GetBytes(strPassword);
+            if (byValue.Length + 2 > MAXBYTES)
+            {
+                blResult = false;
+                return 0xFFFFFFFF;
+            }
             /*  [Important] Clean CMOS data.  */
             cmosClear();
             /*  [Important] Write password as the string of UTF-16 to CMOS data.  */
@@ -733,6 +739,7 @@ namespace AldeTor
 
             // A returned status of 0 means the firmware accepted the new password.
             uiError = PELSAZO.IOControl.suio_readSMI(uiMaj, 0xEE, uiTrigger, ref uiSMIret);
+            cmosClear();
             if (uiSMIret == 0x0)
             {
                 blResult = true;

@@ -165,8 +165,7 @@ namespace AldeTor
 
 
             }
-            // A deserialize failure is only logged; current_AldeTorXmlDetail then keeps its previous
-            // value and success is still returned.
+            // A file that cannot be read back is logged and fails the init.
             if (File.Exists(aldeTorXmlDetail.ModelName + ".xml"))
             {
                 try
@@ -181,6 +180,7 @@ namespace AldeTor
                 {
                     dbgmsg.printlog(ex.Message);
                     dbgmsg.printlog(ex.StackTrace);
+                    return ALDETOR_FAIL;
                 }
 
             }
@@ -343,7 +343,7 @@ namespace AldeTor
         #endregion
         /// <summary>
         /// Writes the text into the window as UTF-16 with a trailing NUL, then sends the item's
-        /// command; returns the firmware's reply value, not the driver status.
+        /// command and clears the window; returns the firmware's reply value, not the driver status.
         /// </summary>
         public static UInt32 SetString(this SMI_Items sMI_Items , string strPassword)
         {
@@ -374,6 +374,7 @@ namespace AldeTor
 
             UInt32 uiReturn = 0;
             UInt32 result = ReadSMI(uiMaj, sMI_Items.Command, current_AldeTorXmlDetail.Trigger, ref uiReturn);
+            ClearCmos();
 
             return uiReturn;
 
@@ -421,7 +422,8 @@ namespace AldeTor
         }
         /// <summary>
         /// Copies the given statuses onto the current list by position, then rewrites the model's
-        /// XML file so they persist. An empty list makes Substring throw.
+        /// XML file so they persist; returns null when the file cannot be written. An empty list
+        /// makes Substring throw.
         /// </summary>
         public static List<BIOS_Setup> SaveCurrentBIOSSetupStatus(this List<common2.BIOS_Setup> bIOS_Setups)
         {
@@ -454,6 +456,7 @@ namespace AldeTor
                 {
                     dbgmsg.printlog(ex.Message);
                     dbgmsg.printlog(ex.StackTrace);
+                    return null;
                 }
             }
             return bIOS_Setups;
@@ -692,11 +695,11 @@ namespace AldeTor
 
         /// <summary>
         /// Checks the runtime packages, starts the driver, reads the EC version and loads the model
-        /// settings. bInit is set first, so it stays true even when a later step fails.
+        /// settings. bInit is set only when every step succeeds.
         /// </summary>
         public static UInt32 AldeTor_Init()
         {
-            bInit = true;
+            bInit = false;
             UInt32 uiReturn = ALDETOR_SUCCESS;
             if (!RedistributablePackage.IsInstalled(RedistributablePackageVersion.VC2015to2019x64))
             {
@@ -717,7 +720,7 @@ namespace AldeTor
 
             // Substring throws if the registry value is shorter than three characters.
             uiReturn =  common2.InitXml(strBIOSRegistry.Substring(0, 3));
-           
+            bInit = uiReturn == ALDETOR_SUCCESS;
 
             return uiReturn;
         }

@@ -128,9 +128,10 @@ namespace AldeTor2
 
                         // The newly generated XML is refreshed with the switch states the BIOS
                         // currently reports, then rewritten. This makes the first saved file
-                        // reflect the machine rather than the defaults. Failures here are only
-                        // logged, and Init goes on to load whatever file exists.
-                        Current_bios_xml_detail._BIOS_Setups = ReadBIOS_Setups();
+                        // reflect the machine rather than the defaults. When the BIOS reports no
+                        // states, the defaults are kept. Failures here are only logged, and Init
+                        // goes on to load whatever file exists.
+                        Current_bios_xml_detail._BIOS_Setups = ReadBIOS_Setups() ?? Current_bios_xml_detail._BIOS_Setups;
 
                         // The file is deleted first, then recreated with FileMode.Create.
                         File.Delete(strXmlPath);
@@ -622,9 +623,9 @@ namespace AldeTor2
                 return null;
             }
 
-            // This relies on at least five bytes surviving the 0xFF filter in ReadCMOSasByteArray.
-            // A shorter result makes the indexing below throw.
-            byte[] ME_ver_buf = ReadCMOSasByteArray();
+            // The five bytes are read as they are, since a build byte may itself be 0xFF.
+            byte[] ME_ver_buf = new byte[5];
+            for (uint i = 0; i < ME_ver_buf.Length; i++) ReadCMOS(Current_bios_xml_detail.Read_Buffer_Start + i, ref ME_ver_buf[i]);
 
             // The firmware places the build number's two bytes in the opposite order from the one
             // needed here, so bytes 3 and 4 are swapped and then joined high byte first. For
@@ -734,7 +735,10 @@ namespace AldeTor2
                 return null;
             }
 
-            byte[] Uuid_buf = ReadCMOSasByteArray();
+            // The 16 bytes are read as they are, 0xFF included; a window left all 0xFF holds no UUID.
+            byte[] Uuid_buf = new byte[16];
+            for (uint i = 0; i < Uuid_buf.Length; i++) ReadCMOS(Current_bios_xml_detail.Read_Buffer_Start + i, ref Uuid_buf[i]);
+            if (Uuid_buf.All(by => by == 0xff)) Uuid_buf = new byte[0];
 
             // A filled UUID is its bytes in decimal, joined by dots. With no bytes at all, the
             // trailing-character trim below turns the prefix into "Empty".
@@ -804,10 +808,9 @@ namespace AldeTor2
                               aldeTorXmlDetail.Trigger,
                               ref uiReturnCmos);
 
-            // Success is judged by the value the SMI call wrote back, not by the call's own
-            // status. This assumes zero in uiReturnCmos means a password is set, and any other
-            // value is reported as false.
-            if (uiReturnCmos != ALDETOR_SUCCESS)
+            // Zero in uiReturnCmos means a password is set; a failed call or any other value is
+            // reported as false.
+            if (uiRet != ALDETOR_SUCCESS || uiReturnCmos != ALDETOR_SUCCESS)
             {
                 return false;
             }
@@ -843,10 +846,10 @@ namespace AldeTor2
                               aldeTorXmlDetail._SMI_Items.Find(x => x.ItemName == "Password Verify").Command,
                               aldeTorXmlDetail.Trigger,
                               ref uiReturnCmos);
+            ClearCmos();
 
-            // The verdict comes from the SMI return value alone. The call status in uiRet is not
-            // consulted.
-            if (uiReturnCmos != ALDETOR_SUCCESS)
+            // Both the call status and the SMI return value must be zero.
+            if (uiRet != ALDETOR_SUCCESS || uiReturnCmos != ALDETOR_SUCCESS)
             {
                 return false;
             }
@@ -879,8 +882,9 @@ namespace AldeTor2
                               aldeTorXmlDetail._SMI_Items.Find(x => x.ItemName == "Password Set").Command,
                               aldeTorXmlDetail.Trigger,
                               ref uiReturnCmos);
+            ClearCmos();
 
-            if (uiReturnCmos != ALDETOR_SUCCESS)
+            if (uiRet != ALDETOR_SUCCESS || uiReturnCmos != ALDETOR_SUCCESS)
             {
                 return false;
             }
@@ -949,9 +953,8 @@ namespace AldeTor2
                   aldeTorXmlDetail.Trigger,
                   ref uiReturnCmos);
 
-            // On failure the method returns null. Init then stores that null into _BIOS_Setups
-            // before re-saving the XML.
-            if (uiReturnCmos != ALDETOR_SUCCESS)
+            // On failure the method returns null; Init then keeps the default switches.
+            if (uiRet != ALDETOR_SUCCESS || uiReturnCmos != ALDETOR_SUCCESS)
             {
                 return null;
             }
@@ -1016,7 +1019,7 @@ namespace AldeTor2
                                 aldeTorXmlDetail.Trigger,
                                 ref uiReturnCmos);
 
-            if (uiReturnCmos != ALDETOR_SUCCESS)
+            if (uiRet != ALDETOR_SUCCESS || uiReturnCmos != ALDETOR_SUCCESS)
             {
                 return null;
             }
@@ -1122,8 +1125,8 @@ namespace AldeTor2
             }
 
             // The trailing "." separator is dropped. For example, bytes 0x01,0x2A give "01.2A". An
-            // empty array leaves strResult null, so this call throws.
-            return strResult.Substring(0, strResult.Length - 1);
+            // empty array leaves strResult null, which is returned.
+            return strResult?.Substring(0, strResult.Length - 1);
         }
 
         private static byte[] WriteCMOSasString(this string strInput)

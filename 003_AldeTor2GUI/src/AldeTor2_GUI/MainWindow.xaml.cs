@@ -51,8 +51,8 @@ namespace AldeTor2_GUI
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            // Only the three listed non-zero codes end the program. Any other non-zero status
-            // falls through to InitGUI without loading the setting file.
+            // Any non-zero status ends the program: the three listed codes with their own message,
+            // any other with its code.
             uint status = Command.Init();
 
             if (0 != status)
@@ -78,6 +78,10 @@ namespace AldeTor2_GUI
                         }
                         break;
                     default:
+                        {
+                            MessageBox.Show($"Init failed(0x{status:X8})");
+                            Environment.Exit(1);
+                        }
                         break;
                 }
             }
@@ -116,21 +120,6 @@ namespace AldeTor2_GUI
 
         private void btnLogin_Click(object sender, RoutedEventArgs e)
         {
-            // The counter goes up on every click, successful or not, before the password is
-            // checked. From the third click on, a message box is shown first, but verification
-            // still runs afterwards.
-            iErrorCounter++;
-            if (iErrorCounter >= 3)
-            {
-                string strMessage = $"Password Failed({iErrorCounter}/3), retype again.";
-                if (iErrorCounter >= 3)
-                {
-                    strMessage = $"Password Failed({iErrorCounter}/3), please reboot system to restart BIOS command";
-                }
-
-                MessageBox.Show(strMessage);
-            }
-
             try
             {
                 bool blPassowrdOK = Command.VerifyPassword(pwdLogin.Password);
@@ -145,12 +134,29 @@ namespace AldeTor2_GUI
                     m_AldeTor2_GUI_UI.blSettingTab = true;
                     m_AldeTor2_GUI_UI.blPasswordTab = true;
                 }
+                else
+                {
+                    // The counter goes up on each failed verification. From the third failure on,
+                    // a message box is shown.
+                    iErrorCounter++;
+                    if (iErrorCounter >= 3)
+                    {
+                        string strMessage = $"Password Failed({iErrorCounter}/3), retype again.";
+                        if (iErrorCounter >= 3)
+                        {
+                            strMessage = $"Password Failed({iErrorCounter}/3), please reboot system to restart BIOS command";
+                        }
+
+                        MessageBox.Show(strMessage);
+                    }
+                }
             }
             catch (Exception ex)
             {
                 dbgmsg.printlog("btnLogin_Click");
                 dbgmsg.printlog(ex.Message);
                 dbgmsg.printlog(ex.StackTrace);
+                MessageBox.Show(ex.Message);
             }
         }
 
@@ -210,9 +216,10 @@ namespace AldeTor2_GUI
         {
             dbgmsg.printlog("btnChangePassword_Click");
             bool errorOccured = false;
+            m_AldeTor2_GUI_UI.strOldPassword_status = m_AldeTor2_GUI_UI.strPassword_new_status = m_AldeTor2_GUI_UI.strPassword_verify_status = "";
 
-            // All empty checks run before returning, so every empty field gets its own message at
-            // once.
+            // The status texts are cleared first. All empty checks run before returning, so every
+            // empty field gets its own message at once.
             if (pwdPassword_old.Password == string.Empty)
             {
                 m_AldeTor2_GUI_UI.strOldPassword_status    = "Cannot be empty!";
